@@ -40,6 +40,7 @@ namespace ACDMiniClient
 
             notificationActive = true;
             IncomingEventNotification notification = new IncomingEventNotification();
+            notification.Closed += ( sender, e ) => notificationActive = false;
 
             notification.Visibility = Visibility.Visible;
         }

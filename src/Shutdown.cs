@@ -8,6 +8,7 @@ namespace ACDMiniClient
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Net;
+    using Cookie = System.Net.Cookie;
     using System.Net.Http;
     using System.Net.Http.Headers;
     using System.Runtime.InteropServices;
@@ -19,7 +20,6 @@ namespace ACDMiniClient
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
         private static bool isShattingDown = false;
-        private static WindowInteropHelper _helper;
         public static BlockingCollection<StatusChangeTask> statusChangeTasks = new BlockingCollection<StatusChangeTask>();
         public static bool waitingPortalAnswer = false;
 
@@ -134,7 +134,7 @@ namespace ACDMiniClient
             {
                 try
                 {
-                    _helper = new WindowInteropHelper(window);
+                    var _helper = new WindowInteropHelper(window);
                     _helper.EnsureHandle();
 
                     // This will be shown if the shutdown is blocked when the user tries to shut down the system.
