@@ -39,12 +39,12 @@ namespace ACDMiniClient
 
         private static bool GetBool(string key, bool defaultValue)
         {
-            return ConfigurationManager.AppSettings[key]?.ToNullableBoolean() ?? defaultValue;
+            return Get(key, null)?.ToNullableBoolean() ?? defaultValue;
         }
 
         private static int GetInt(string key, int defaultValue)
         {
-            return ConfigurationManager.AppSettings[key]?.ToNullableInt() ?? defaultValue;
+            return Get(key, null)?.ToNullableInt() ?? defaultValue;
         }
     }
 }

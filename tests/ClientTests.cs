@@ -88,12 +88,13 @@ namespace ACDMiniClient.Tests
             PersistentData.SaveCookieInRegistry(cookie.Domain, cookie.Name, JsonConvert.SerializeObject(saved));
 
             var restored = new List<Cookie>();
-            PersistentData.VisitAllRegistryCookies(json => restored.Add(JsonConvert.DeserializeObject<CookieHelper>(json).getCookie()));
+            Action<string> restore = json => restored.Add(JsonConvert.DeserializeObject<CookieHelper>(json).getCookie());
+            PersistentData.VisitAllRegistryCookies(restore);
             Assert.True(saved.MyEquals(new CookieHelper(LoginPage, Assert.Single(restored))));
 
             PersistentData.CleanCookiesRegisterFolder();
             restored.Clear();
-            PersistentData.VisitAllRegistryCookies(json => restored.Add(JsonConvert.DeserializeObject<CookieHelper>(json).getCookie()));
+            PersistentData.VisitAllRegistryCookies(restore);
             Assert.Empty(restored);
         }
 
