@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Windows;
 
 using CefSharp;
+using CefSharp.Wpf;
 using Newtonsoft.Json;
 using NLog;
 
@@ -18,6 +21,10 @@ namespace ACDMiniClient
         {
             logger.Info("Application_Startup({0})", Config.BasePortalURL);
             PersistentData.SaveLoginDataInRegistry(Config.BasePortalURL);
+            CefSettings settings = new CefSettings();
+            if (!Config.IsIncognito) // in incognito Chromium keeps its cookies in memory only
+                settings.CachePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ACDMiniClient", "Cache");
+            Cef.Initialize(settings);
             if (Config.DisableCookieLogin)
             {
                 PersistentData.CleanCookiesRegisterFolder();

@@ -1,5 +1,6 @@
 // Stand-in for CefSharp (Chromium Embedded Framework for .NET), which no package registry here serves:
-// the cookie, its Chromium time conversion and the browser's global cookie store, kept in memory.
+// the cookie, its Chromium time conversion and the browser's global cookie store, kept in memory
+// whatever CefSettings.CachePath says: Cef.Initialize takes the settings and starts nothing.
 using System;
 using System.Collections.Generic;
 
@@ -36,6 +37,11 @@ namespace CefSharp
     public static class Cef
     {
         private static readonly CookieManager globalCookieManager = new CookieManager();
+
+        public static bool Initialize(CefSharp.Wpf.CefSettings settings)
+        {
+            return true;
+        }
 
         public static CookieManager GetGlobalCookieManager()
         {
@@ -79,6 +85,14 @@ namespace CefSharp
     public interface ICookieVisitor : IDisposable
     {
         bool Visit(Cookie cookie, int count, int total, ref bool deleteCookie);
+    }
+}
+
+namespace CefSharp.Wpf
+{
+    public class CefSettings
+    {
+        public string CachePath { get; set; }
     }
 }
 
