@@ -37,6 +37,7 @@ namespace ACDMiniClient
 
                 Process.Start(normalized);
                 logger.Info("OpenUrlInDefaultBrowser({0}) - normalized:'{1}'", url, normalized);
+                return true;
             }
             catch (Exception e)
             {
@@ -630,12 +631,14 @@ namespace ACDMiniClient
             try
             {
                 var HKCU = Microsoft.Win32.Registry.CurrentUser;
-                var RDPVolatileEnvironmentSubKey = HKCU.OpenSubKey("Volatile Environment", false);
-                string[] subkeys = RDPVolatileEnvironmentSubKey.GetSubKeyNames();
-                if (subkeys.Length > 0)
+                using (var RDPVolatileEnvironmentSubKey = HKCU.OpenSubKey("Volatile Environment", false))
                 {
-                    var subkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Volatile Environment\\" + subkeys[0]);
-                    hostName = (string)subkey.GetValue("CLIENTNAME");
+                    string[] subkeys = RDPVolatileEnvironmentSubKey.GetSubKeyNames();
+                    if (subkeys.Length > 0)
+                    {
+                        using (var subkey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Volatile Environment\\" + subkeys[0]))
+                            hostName = (string)subkey.GetValue("CLIENTNAME", "");
+                    }
                 }
             }
             catch (Exception e)

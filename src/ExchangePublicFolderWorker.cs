@@ -99,6 +99,7 @@ namespace ACDMiniClient
                     {
                         if( e is ServiceRequestException || e is ServiceXmlDeserializationException)
                             throw new ExchangeFolderFinderException( "Server not found or not accessible" );
+                        throw;
                     }
                 }
                 else

@@ -174,10 +174,10 @@ namespace ACDMiniClient
                 throw new Exception( "Not valid modifier " + parts[0] + ". Should be one of " + values + "." );
             }
 
-            if( !Enum.TryParse( parts[1], out actionKey ) )
+            if( !Enum.TryParse( parts.ElementAtOrDefault( 1 ), out actionKey ) )
             {
                 var values = string.Join( ", ", Enum.GetValues( typeof( Keys ) ).Cast<Enum>().Select( x => x.ToString() ) );
-                throw new Exception( "Not valid key " + parts[1] + ". Should be one of " + values + "." );
+                throw new Exception( "Not valid key " + parts.ElementAtOrDefault( 1 ) + ". Should be one of " + values + "." );
             }
 
             RegisterHotKey( modifierKey, actionKey );
@@ -211,7 +211,7 @@ namespace ACDMiniClient
                 if( System.Windows.Input.Keyboard.IsKeyDown( System.Windows.Input.Key.LWin ) ||
                     System.Windows.Input.Keyboard.IsKeyDown( System.Windows.Input.Key.RWin ) )
                 {
-                    Task.Delay(Config.PhoneNumberClipboardDelay ).ContinueWith( ( t ) => SimulateWindowsMessages( args ) );
+                    Task.Delay( Math.Max( Config.PhoneNumberClipboardDelay, 1 ) ).ContinueWith( ( t ) => SimulateWindowsMessages( args ) );
                     return;
                 }
 

@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using NLog;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 
@@ -170,6 +171,7 @@ namespace ACDMiniClient
                         }
                     }
                 }
+                return true;
             }
             catch (Exception ex)
             {
@@ -272,7 +274,7 @@ namespace ACDMiniClient
             {
                 using (RegistryKey myKey = curUser.CreateSubKey(executableName))
                 {
-                    myKey.SetValue(name, value.ToString(), RegistryValueKind.String);
+                    myKey.SetValue(name, value.ToString(CultureInfo.InvariantCulture), RegistryValueKind.String);
                 }
             }
         }
@@ -304,7 +306,8 @@ namespace ACDMiniClient
                         return defaultValue;
                     }
                     logger.Info("use registry value {0}={1}", name, value);
-                    return double.Parse((String)value);
+                    double result;
+                    return double.TryParse((String)value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
                 }
             }
         }

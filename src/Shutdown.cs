@@ -82,7 +82,7 @@ namespace ACDMiniClient
                                     Thread.Sleep(1000);
                                 }
 
-                                if (statusChangeTask.counter++ >= 10) logger.Info("( statusChangeTask.counter++ >= 10 ) - 10 unsuccessful tries");
+                                if (statusChangeTask.counter > 10) logger.Info("( statusChangeTask.counter > 10 ) - 10 unsuccessful tries");
 
                                 if (statusChangeTask.eventName == "PowerModeResume")
                                 {
@@ -143,7 +143,7 @@ namespace ACDMiniClient
                     {
                         // Handle error. For example, log error message.
                         logger.Error("!ShutdownBlockReasonCreate()");
-                        logger.Error("Failed to create shutdown-block reason. Error: {0}", Marshal.GetExceptionForHR(Marshal.GetLastWin32Error()).Message);
+                        logger.Error("Failed to create shutdown-block reason. Error: {0}", Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error()).Message);
                     }
                 }
                 catch (Exception ex)
@@ -161,6 +161,7 @@ namespace ACDMiniClient
                 logger.Info("ChangeStatus({0},{1})-{2},{3}", eventName, status, url, string.IsNullOrEmpty(App.JSESSIONID) ? "" : "***");
                 NativeMethods.PreventSleep(); // Prevent the machine from go to sleep. Don't allow PC to go to sleep FSR.
                 statusChangeTasks.Add(new StatusChangeTask(url, action, eventName));
+                waitingPortalAnswer = true;
                 PowerEventsForm.LogChangeStatus(eventName, status);
             }
             catch (AggregateException ex)

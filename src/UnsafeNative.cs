@@ -62,7 +62,7 @@ namespace ACDMiniClient
             {
                 dwData = IntPtr.Zero,
                 lpData = message,
-                cbData = data.Length + 1
+                cbData = data.Length + 2
             };
 
             if (SendMessage(hwnd, UnsafeNative.WM_COPYDATA, new IntPtr(wParam), ref copyData) != 0)

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 using CefSharp;
@@ -76,6 +79,25 @@ namespace ACDMiniClient.Tests
             PersistentData.RestoreLastCredentials(frame, LoginPage);
             Assert.Contains("RestoreCredentials('M:ResellerUID','res2');", frame.Script);
             Assert.Contains("RestoreCredentials('M:ClientsUID','cli2');", frame.Script);
+        }
+
+        [Fact]
+        public void DoubleSettingIsReadBackAfterTheNumberFormatChanged()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                PersistentData.SaveDoubleSetting(PersistentData.BROWSER_ZOOM_LEVEL, 1.5);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+                Assert.Equal(1.5, PersistentData.GetDoubleSetting(PersistentData.BROWSER_ZOOM_LEVEL, 1));
+                PersistentData.SaveStringSetting(PersistentData.BROWSER_ZOOM_LEVEL, "1,5");
+                Assert.Equal(1, PersistentData.GetDoubleSetting(PersistentData.BROWSER_ZOOM_LEVEL, 1));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -155,6 +177,12 @@ namespace ACDMiniClient.Tests
             Assert.True(handler.OnBeforeBrowse(null, null, null, new Request("GET", "acdtest:+4930123"), true, false));
             Assert.False(handler.OnBeforeBrowse(null, null, null, new Request("GET", "https://localhost/CarrierPortal/"), true, false));
             Assert.False(handler.OnOpenUrlFromTab(null, null, null, "https://localhost/CarrierPortal/report.xhtml", default(WindowOpenDisposition), true));
+
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Process.Start("ln", "-s /bin/true " + Path.Combine(dir, "acdtest:+4930123")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Assert.True(CommonTools.OpenUrlInDefaultBrowser("acdtest:+4930123"));
         }
 
         private static string ContactsUrl(string file)
