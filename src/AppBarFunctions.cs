@@ -43,10 +43,10 @@ namespace ACDMiniClient
 
 				//sending close signal to an existing process, so we can open a new one.
 				//This will get WpfAppBarDocker to remove its reservation on the desktop so other windows will be displayed correctly
-				Process tempPorcessVar = dockerProcess;
+				Process previousDockerProcess = dockerProcess;
 				dockerProcess = null; //dockerProcess will be assigned to a new process if WpfAppBarDocker.exe will be found.
-				if (tempPorcessVar != null)
-					SendCloseToAllProcessWindows(tempPorcessVar);
+				if (previousDockerProcess != null)
+					SendCloseToAllProcessWindows(previousDockerProcess);
 
 				if (dockMode == NativeMethods.AppBarDockMode.None)
 				{
@@ -80,13 +80,13 @@ namespace ACDMiniClient
 		//When using AppBarFunctions to send window messages, you want to send it to the window with the ipc window.
 		//Because there is only one process, but it have two windows each running on separate threads, we want to send to both.
 		//So this will send a message to all window handles in the process
-		private static void SendCloseToAllProcessWindows(Process processIntance)
+		private static void SendCloseToAllProcessWindows(Process processInstance)
 		{
 			IntPtr hwnd;
 			const uint WM_CUSTOM = 0x8001;
 			IntPtr wParam = IntPtr.Zero;
 			IntPtr lParam = IntPtr.Zero;
-			IntPtr ret = processIntance.SendMessageToAllProcessWindows(
+			IntPtr ret = processInstance.SendMessageToAllProcessWindows(
 				out hwnd, WM_CUSTOM, wParam, lParam);
 			if (hwnd != IntPtr.Zero)
 				logger.Info("Message successfully sent to hwnd: " + hwnd +

@@ -107,42 +107,42 @@ namespace ACDMiniClient
 
         public static List<int> GetListOfInts(this string parameter)
         {
-            List<int> LinkingCallers = new List<int>();
-            var Words = parameter.Split(delimiterChars);
-            foreach (var s in Words)
+            List<int> list = new List<int>();
+            var words = parameter.Split(delimiterChars);
+            foreach (var s in words)
             {
                 try
                 {
                     var trimmedV = s.Trim();
                     if (trimmedV.Length == 0) continue;
                     var i = Convert.ToInt32(trimmedV);
-                    LinkingCallers.Add(i);
+                    list.Add(i);
                 }
                 catch (Exception e) { logger.Error("conversion error: {0} in:{1}", e.Message, parameter); }
             }
-            return LinkingCallers;
+            return list;
         }
 
         public static List<string> GetListOfStrings(this string parameter)
         {
-            List<string> LinkingCallers = new List<string>();
-            var Words = parameter.Split(delimiterChars);
-            foreach (var s in Words)
+            List<string> list = new List<string>();
+            var words = parameter.Split(delimiterChars);
+            foreach (var s in words)
             {
-                LinkingCallers.Add(s);
+                list.Add(s);
             }
-            return LinkingCallers;
+            return list;
         }
 
         public static List<string> GetListOfStrings(this string parameter, char delimiterChars)
         {
-            List<string> LinkingCallers = new List<string>();
-            var Words = parameter.Split(delimiterChars);
-            foreach (var s in Words)
+            List<string> list = new List<string>();
+            var words = parameter.Split(delimiterChars);
+            foreach (var s in words)
             {
-                LinkingCallers.Add(s);
+                list.Add(s);
             }
-            return LinkingCallers;
+            return list;
         }
 
         public static string GetSafeStringParameter(this string[] parameters, int index, string defaultValue)
@@ -184,20 +184,20 @@ namespace ACDMiniClient
         }
         #endregion
 
-        public static bool StartProcess(string programm, string parameters)
+        public static bool StartProcess(string program, string parameters)
         {
             try
             {
                 var p = new Process();
-                p.StartInfo.FileName = programm;
+                p.StartInfo.FileName = program;
                 p.StartInfo.Arguments = parameters;
-                p.StartInfo.WorkingDirectory = Path.GetDirectoryName(programm);
+                p.StartInfo.WorkingDirectory = Path.GetDirectoryName(program);
                 p.Start();
                 return true;
             }
             catch (Exception e)
             {
-                logger.Info("Error starting {0} {1}; error: {2}", programm, parameters, e.Message);
+                logger.Info("Error starting {0} {1}; error: {2}", program, parameters, e.Message);
             }
             return false;
         }
@@ -261,7 +261,7 @@ namespace ACDMiniClient
         }
 
 
-        public static bool isLocalInterface(string localInteface)
+        public static bool isLocalInterface(string localInterface)
         {
             foreach (NetworkInterface item in NetworkInterface.GetAllNetworkInterfaces())
             {
@@ -273,7 +273,7 @@ namespace ACDMiniClient
                         if (info.Address.AddressFamily == AddressFamily.InterNetwork)
                         {
                             var ip = info.Address.ToString();
-                            if (ip == localInteface)
+                            if (ip == localInterface)
                             {
                                 return true;
                             }

@@ -54,9 +54,9 @@ namespace ACDMiniClient
             var animation = new DoubleAnimation();
             animation.From = 1;
             animation.To = 0;
-            int pupupDuration = Config.IncomingEventPopupDuration;
+            int popupDuration = Config.IncomingEventPopupDuration;
             int displayTime = Config.IncomingEventPopupDuration * 90 / 100;   // 90% of the popup time
-            int fadeTime = pupupDuration - displayTime;         // and 10% for fading out
+            int fadeTime = popupDuration - displayTime;         // and 10% for fading out
             animation.BeginTime = TimeSpan.FromSeconds( displayTime );
             animation.Duration = new Duration( TimeSpan.FromSeconds( fadeTime ) );      // fade out final 10% for aesthetic reasons
             animation.AutoReverse = false;

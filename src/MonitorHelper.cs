@@ -37,7 +37,7 @@ namespace ACDMiniClient
 				{
 					Matrix transformToDevice = source.CompositionTarget.TransformFromDevice;
 					this.monitorWidthDip = this.monitorWidthPx * transformToDevice.M11;
-					this.monitorHeighthDip = this.monitorHeightPx * transformToDevice.M22;
+					this.monitorHeightDip = this.monitorHeightPx * transformToDevice.M22;
 				}
 			}
 		}
@@ -72,7 +72,7 @@ namespace ACDMiniClient
 		const int MONITOR_DEFAULTTONEAREST = 2;
 
 		public double monitorWidthDip;
-		public double monitorHeighthDip;
+		public double monitorHeightDip;
 		public int monitorWidthPx;
 		public int monitorHeightPx;
 

@@ -343,11 +343,11 @@ namespace ACDMiniClient
 
         static Regex regexMCLogin = new Regex(@".*/mclogin/([^/]*)/([^/]*)/?$");
 
-        internal static void SaveLoginDataInRegistry(string standartPortalUrl)
+        internal static void SaveLoginDataInRegistry(string standardPortalUrl)
         {
             try
             {
-                Match match = regexMCLogin.Match(standartPortalUrl);
+                Match match = regexMCLogin.Match(standardPortalUrl);
                 if( match.Success)
                 {
                     string resellerUid = match.Groups[1].Value;

@@ -19,7 +19,7 @@ namespace ACDMiniClient
     public static class Shutdown
     {
         private static Logger logger = LogManager.GetCurrentClassLogger();
-        private static bool isShattingDown = false;
+        private static bool isShuttingDown = false;
         public static BlockingCollection<StatusChangeTask> statusChangeTasks = new BlockingCollection<StatusChangeTask>();
         public static bool waitingPortalAnswer = false;
 
@@ -31,12 +31,12 @@ namespace ACDMiniClient
 
         public static bool IsShuttingDown()
         {
-            return isShattingDown;
+            return isShuttingDown;
         }
 
         public static void SetShuttingDown()
         {
-            isShattingDown = true;
+            isShuttingDown = true;
         }
 
         public static string ServletURL(string status)
