@@ -26,13 +26,13 @@ namespace ACDMiniClient
                 var normalized = normalizeURL(url);
                 if (!RequestHandler.IsProtocolHandler(normalized))
                 {
-                    var uri1 = new Uri(normalizeURL(normalized));
-                    if (uri1.Scheme != Uri.UriSchemeHttp && uri1.Scheme != Uri.UriSchemeHttps)
+                    var uri = new Uri(normalized);
+                    if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
                     {
-                        logger.Error("OpenUrlInDefaultBrowser({0}) - unsupported scheme '{1}'", url, uri1.Scheme);
+                        logger.Error("OpenUrlInDefaultBrowser({0}) - unsupported scheme '{1}'", url, uri.Scheme);
                         return false;
                     }
-                    normalized = uri1.AbsoluteUri;
+                    normalized = uri.AbsoluteUri;
                 }
 
                 Process.Start(normalized);
@@ -668,7 +668,7 @@ namespace ACDMiniClient
             int idFromString = ToIntDefault(JSFID, -1);
             if (idFromString != -1)
             {
-                return idFromString.ToString()??"";
+                return idFromString.ToString();
             }
             var pageIDString = JSFID.Trim().Split('_');
             if (pageIDString.Count() == 0) return "";
@@ -692,14 +692,14 @@ namespace ACDMiniClient
 
         public static void FinalMessage(Exception e)
         {
-            System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.MessageBox.Show(e.Message, "The application must be restarted!", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+            System.Windows.Forms.MessageBox.Show(e.Message, "The application must be restarted!", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             System.Windows.Application.Current.Shutdown();
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
         public static void ErrorMessage(string message)
         {
-            System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.MessageBox.Show(message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+            System.Windows.Forms.MessageBox.Show(message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
         }
 
 

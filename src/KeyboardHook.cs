@@ -127,14 +127,13 @@ namespace ACDMiniClient
             try
             {
 
-                int nRet;
                 int nChars = 1000; //max. length of classname
 
                 classText = new StringBuilder( "", nChars + 5 );
 
                 //Get the window class name
 
-                nRet = GetClassName( hwnd, classText, nChars + 2 );
+                GetClassName( hwnd, classText, nChars + 2 );
                 if( !string.IsNullOrEmpty( classText.ToString() ) && !String.IsNullOrWhiteSpace( classText.ToString() ) )
                     className = classText.ToString();
             }
@@ -151,8 +150,7 @@ namespace ACDMiniClient
 
         private string GetActiveWindowClass( IntPtr handle )
         {
-            string strWindowClass = GetClassNameOfWindow( handle );
-            return strWindowClass;
+            return GetClassNameOfWindow( handle );
         }
 
         #endregion
@@ -326,7 +324,7 @@ namespace ACDMiniClient
                 {
                     // get the keys.
                     Keys key = (Keys)( ( (int)m.LParam >> 16 ) & 0xFFFF );
-                    MyModifierKeys modifier = (MyModifierKeys)( (uint)(int)m.LParam & 0xFFFF );
+                    MyModifierKeys modifier = (MyModifierKeys)( (int)m.LParam & 0xFFFF );
 
                     // invoke the event to notify the parent.
                     if( KeyPressed != null )

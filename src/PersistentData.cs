@@ -197,7 +197,7 @@ namespace ACDMiniClient
                         if (myKey == null) return defaultValue;
                         object value = myKey.GetValue(name);
                         logger.Info("GetStringSetting({0},{1})={2}", name, defaultValue, name == "M:ID" ? "***" : value);
-                        return (value == null ? defaultValue : (String)(value as String));
+                        return (value == null ? defaultValue : value as String);
                     }
                 }
             }
@@ -268,8 +268,6 @@ namespace ACDMiniClient
         /// <param name="value">Value of Setting</param>
         public static void SaveDoubleSetting(string name, double value)
         {
-            string executableName = System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName;
-
             using (RegistryKey curUser = Registry.CurrentUser.OpenSubKey(@"Software", true))
             {
                 using (RegistryKey myKey = curUser.CreateSubKey(executableName))
@@ -288,8 +286,6 @@ namespace ACDMiniClient
         /// </returns>
         public static double GetDoubleSetting(string name, double defaultValue)
         {
-            string executableName = System.Diagnostics.Process.GetCurrentProcess().MainModule.ModuleName;
-
             using (RegistryKey curUser = Registry.CurrentUser.OpenSubKey(@"Software", true))
             {
                 using (RegistryKey myKey = curUser.OpenSubKey(executableName))

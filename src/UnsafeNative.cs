@@ -41,8 +41,7 @@ namespace ACDMiniClient
             try
             {
                 var copyData = Marshal.PtrToStructure<COPYDATASTRUCT>(lParam);
-                var mystr = string.Copy(copyData.lpData);
-                return mystr;
+                return string.Copy(copyData.lpData);
             }
             catch
             {

@@ -32,7 +32,7 @@ namespace ACDMiniClient
             LogScreenInfo();
             Screen primaryScreen = Screen.PrimaryScreen;
 
-            int screenNum = (int)PersistentData.GetIntSetting("ScreenNumber",-1);
+            int screenNum = (int)PersistentData.GetIntSetting(PersistentData.SCREEN_NUMBER,-1);
             screenNum = 0;
             logger.Info("GetLastScreen({0})", screenNum);
 
@@ -47,12 +47,12 @@ namespace ACDMiniClient
                 if ( num == screenNum)
                 {
                     logger.Info("GetLastScreen()={0}", screen.DeviceName);
-                    PersistentData.SaveIntSetting("ScreenNumber", num);
+                    PersistentData.SaveIntSetting(PersistentData.SCREEN_NUMBER, num);
                     return screen;
                 }
                 num++;
             }
-            PersistentData.SaveIntSetting("ScreenNumber", 0);
+            PersistentData.SaveIntSetting(PersistentData.SCREEN_NUMBER, 0);
             primaryScreen = Screen.PrimaryScreen;
             logger.Error("GetLastScreen()={0} - wrong saved screen", primaryScreen.DeviceName);
             return primaryScreen;
@@ -122,7 +122,7 @@ namespace ACDMiniClient
         {
             double scalingFactorX, scalingFactorY;
             GetScalingFactor(out scalingFactorX, out scalingFactorY);
-            Screen screen = GetActiveScreen(mainWindow as Window);
+            Screen screen = GetActiveScreen(mainWindow);
             double screenLeft = screen.Bounds.Left / scalingFactorX;
             double screenWidth = screen.Bounds.Width / scalingFactorX;
             double screenTop = screen.WorkingArea.Top / scalingFactorY;
@@ -154,7 +154,7 @@ namespace ACDMiniClient
 
         internal static void PutBeamInCorner(Window window, Beam beam, bool isDockedRight)
         {
-            Screen screen = GetActiveScreen(window as Window);
+            Screen screen = GetActiveScreen(window);
             double scalingFactorX, scalingFactorY;
             GetScalingFactor(out scalingFactorX, out scalingFactorY);
             double screenLeft = screen.Bounds.Left / scalingFactorX;
@@ -176,7 +176,7 @@ namespace ACDMiniClient
 
         internal static double GetWidthOfActiveScreen(Window window)
         {
-            Screen screen = GetActiveScreen(window as Window);
+            Screen screen = GetActiveScreen(window);
             double scalingFactorX, scalingFactorY;
             GetScalingFactor(out scalingFactorX, out scalingFactorY);
             logger.Info("GetWidthOfActiveScreen({0}) {1},{2}", screen.Bounds, scalingFactorX, scalingFactorY);
@@ -194,7 +194,7 @@ namespace ACDMiniClient
 
         internal static void ChangeToLargeSize(MainWindow mainWindow, bool isDockedRight)
         {
-            Screen screen = GetActiveScreen(mainWindow as Window);
+            Screen screen = GetActiveScreen(mainWindow);
             double scalingFactorX, scalingFactorY;
             GetScalingFactor(out scalingFactorX, out scalingFactorY);
             double screenLeft = screen.Bounds.Left / scalingFactorX;
