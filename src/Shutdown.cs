@@ -134,12 +134,12 @@ namespace ACDMiniClient
             {
                 try
                 {
-                    var _helper = new WindowInteropHelper(window);
-                    _helper.EnsureHandle();
+                    var helper = new WindowInteropHelper(window);
+                    helper.EnsureHandle();
 
                     // This will be shown if the shutdown is blocked when the user tries to shut down the system.
-                    logger.Info("Init() ShutdownBlockReasonCreate({0})", _helper.Handle);
-                    if (!ShutdownBlockReasonCreate(_helper.Handle, "Logging MiniClient Off..."))
+                    logger.Info("Init() ShutdownBlockReasonCreate({0})", helper.Handle);
+                    if (!ShutdownBlockReasonCreate(helper.Handle, "Logging MiniClient Off..."))
                     {
                         // Handle error. For example, log error message.
                         logger.Error("!ShutdownBlockReasonCreate()");
@@ -200,7 +200,7 @@ namespace ACDMiniClient
             var tcs = new TaskCompletionSource<bool>();
             var ce = new CookieSessionExtractor(url, (currentCookie) =>
             {
-                var CookieHeader = currentCookie.Name + "=" + currentCookie.Value;
+                var cookieHeader = currentCookie.Name + "=" + currentCookie.Value;
                 try
                 {
                     using (WebClient client = new WebClient())
@@ -214,7 +214,7 @@ namespace ACDMiniClient
                             client.Proxy = WebRequest.GetSystemWebProxy();
                             client.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
                         }
-                        client.Headers.Add(HttpRequestHeader.Cookie, CookieHeader);
+                        client.Headers.Add(HttpRequestHeader.Cookie, cookieHeader);
                         var result = client.DownloadString(url);
                         logger.Info("SendHTTPSync({0},{1},'{2}') - {3}={4}", counter, eventName, url, currentCookie.Name, result);
                         tcs.SetResult(true);
