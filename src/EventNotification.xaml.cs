@@ -55,7 +55,7 @@ namespace ACDMiniClient
             animation.From = 1;
             animation.To = 0;
             int popupDuration = Config.IncomingEventPopupDuration;
-            int displayTime = Config.IncomingEventPopupDuration * 90 / 100;   // 90% of the popup time
+            int displayTime = popupDuration * 90 / 100;   // 90% of the popup time
             int fadeTime = popupDuration - displayTime;         // and 10% for fading out
             animation.BeginTime = TimeSpan.FromSeconds( displayTime );
             animation.Duration = new Duration( TimeSpan.FromSeconds( fadeTime ) );      // fade out final 10% for aesthetic reasons
